@@ -33,7 +33,7 @@ namespace iTuxxxListConverter.iTunes
 
 		public void disconnect()
 		{
-			if (iTunesApp != null)
+			if (iTunesApp != null && System.Runtime.InteropServices.Marshal.IsComObject(iTunesApp))
 			{
 				// The COM reference is released and a collection is forced, so that the app's
 				// object is not held between calls.
