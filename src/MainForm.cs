@@ -535,8 +535,8 @@ namespace iTuxxxListConverter
 			// Setting these boxes raises CheckStateChanged, and each change reloads the list. The
 			// explicit reload below is for the case where neither box changed from its designer
 			// value of unchecked.
-			checkLibrary.Checked = MyConfig.Library;
-			checkMusicList.Checked = MyConfig.Musiclist;
+			checkLibrary.CheckState = MyConfig.Library ? CheckState.Checked : CheckState.Unchecked;
+			checkMusicList.CheckState = MyConfig.Musiclist ? CheckState.Checked : CheckState.Unchecked;
 
 			// If both settings are true, both checkbox changes above have already triggered a
 			// reload.
