@@ -443,7 +443,7 @@ namespace iTuxxxListConverter
 			// The header is written as one WriteLine, so no newline follows the opening seq tag.
 			strWPLHead.AppendFormat("        <meta name=\"Generator\" content=\"{0}\"/>", (Application.ProductName + " -- " + Application.ProductVersion));
 			strWPLHead.Append(Environment.NewLine);
-			strWPLHead.AppendFormat("        <title>{0}</title>",(Path.GetFileNameWithoutExtension(XMLfile)));
+			strWPLHead.AppendFormat("        <title>{0}</title>",(iXMLReader.encodeXMLString(Path.GetFileNameWithoutExtension(XMLfile))));
 			strWPLHead.Append(Environment.NewLine);
 			strWPLHead.Append("    </head>");
 			strWPLHead.Append(Environment.NewLine);
