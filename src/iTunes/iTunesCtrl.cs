@@ -268,9 +268,11 @@ namespace iTuxxxListConverter.iTunes
 							_FileTrack.Delete();
 							intCount ++;
 						}
-						// The event is invoked without a null check, so a handler must be attached
-						// before this method is called.
-						this.eProgressRemoveDeadTracks(i++);
+						// With no handler attached the cleanup runs without reporting progress.
+						if (this.eProgressRemoveDeadTracks != null)
+						{
+							this.eProgressRemoveDeadTracks(i++);
+						}
 					}
 				}
 			}
