@@ -679,8 +679,9 @@ namespace iTuxxxListConverter
 				// this order.
 				aryPlayLists = new PLAYLISTS[aryID.Length];
 
-				// With no playlists, the old list box items stay while aryPlayLists is empty, so
-				// converting them fails on the name lookup.
+				// The old items are cleared even when there are no playlists, so the list box never
+				// shows entries that aryPlayLists no longer holds.
+				listPlayLists.Items.Clear();
 				if (aryPlayLists.Length > 0)
 				{
 					for (int i = 0; i < aryPlayLists.Length; i++)
@@ -689,7 +690,6 @@ namespace iTuxxxListConverter
 						aryPlayLists[i].strPlayListName = aryName[i];
 					}
 					listPlayLists.BeginUpdate();
-					listPlayLists.Items.Clear();
 					listPlayLists.Items.AddRange(aryName);
 					
 					setSelectedAll(true);	//デフォルトで全選択する
