@@ -716,6 +716,7 @@ namespace iTuxxxListConverter
 		private void btnConvert_Click(object sender, System.EventArgs e)
 		{
 			int intCount = 0;
+			bool blnOutput = true;
 			progressBar.Value = 0;
 			for (int i = 0; i < listPlayLists.Items.Count; i++)
 			{
@@ -724,7 +725,8 @@ namespace iTuxxxListConverter
 					intCount ++;
 					// Processing stops at the first failure. Lists already converted are
 					// deselected, so running again resumes at the failed one.
-					if (!convert(i))
+					blnOutput = convert(i);
+					if (!blnOutput)
 					{
 						break;
 					}
@@ -744,7 +746,11 @@ namespace iTuxxxListConverter
 				MessageBox.Show("変換対象リストが選択されていません。", "未選択", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;
 			}
-			statusBar.Text =  intCount + " 件変換終了しました。";
+			// After a failure the status bar keeps what convert reported.
+			if (blnOutput)
+			{
+				statusBar.Text =  intCount + " 件変換終了しました。";
+			}
 		}
 
 		private void btnSelectAll_Click(object sender, System.EventArgs e)

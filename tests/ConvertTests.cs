@@ -61,6 +61,7 @@ namespace iTuxxxListConverter.Tests
 			Assert.True(File.Exists(Path.Combine(strOut, "A.M3U")));
 			Assert.False(File.Exists(Path.Combine(strOut, "B.M3U")));
 			Assert.Equal(2, selectedCount(form));
+			Assert.Equal("no/such 変換失敗しました。", ((StatusBar)field(form, "statusBar")).Text);
 		}
 
 		[Fact]
