@@ -607,19 +607,19 @@ namespace iTuxxxListConverter
 
 			try
 			{
-				// The count is only shown in the status bar; conversion uses whatever getTrakcs
+				// The count is only shown in the status bar; conversion uses whatever getTracks
 				// returns.
-				intTrackCount = myTunesCtrl.getTrakcCount(aryPlayLists[index].intPlayListID);
+				intTrackCount = myTunesCtrl.getTrackCount(aryPlayLists[index].intPlayListID);
 				statusBar.Text = strPlayListName + " トラック取得開始 ： " + intTrackCount.ToString() + "トラック";
 
 				// Passing true asks for #EXTINF lines, which only M3U uses.
 				if (radioM3U.Checked)
 				{
-					myTunesCtrl.getTrakcs(true, aryPlayLists[index].intPlayListID, out strTracks ,out strExtinfos);
+					myTunesCtrl.getTracks(true, aryPlayLists[index].intPlayListID, out strTracks ,out strExtinfos);
 				}
 				else if (radioWPL.Checked)
 				{
-					myTunesCtrl.getTrakcs(false, aryPlayLists[index].intPlayListID, out strTracks ,out strExtinfos);
+					myTunesCtrl.getTracks(false, aryPlayLists[index].intPlayListID, out strTracks ,out strExtinfos);
 				}
 
 			}

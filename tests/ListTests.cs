@@ -57,9 +57,9 @@ namespace iTuxxxListConverter.Tests
 			Assert.Equal(1, ctrl.removeDeadTracks());
 			Assert.Equal(2, aryProgress.Count);
 			Assert.Equal(2, ctrl.getAllTrackCount());
-			Assert.Equal(2, ctrl.getTrakcCount(2));
+			Assert.Equal(2, ctrl.getTrackCount(2));
 			string[] strTracks, strExtinfos;
-			ctrl.getTrakcs(false, 3, out strTracks, out strExtinfos);
+			ctrl.getTracks(false, 3, out strTracks, out strExtinfos);
 			Assert.Equal(new string[] { strLive }, strTracks);
 
 			Assert.Equal(0, ctrl.removeDeadTracks());

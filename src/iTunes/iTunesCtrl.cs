@@ -97,7 +97,7 @@ namespace iTuxxxListConverter.iTunes
 			return true;
 		}
 
-		public bool getTrakcs(bool mode, int ID , out string[] strTracks , out string[] strExtinfos)
+		public bool getTracks(bool mode, int ID , out string[] strTracks , out string[] strExtinfos)
 		{
 			ArrayList aryTmp = new ArrayList();
 			ArrayList aryExtinfosTmp = new ArrayList();
@@ -194,7 +194,7 @@ namespace iTuxxxListConverter.iTunes
 			return true;
 		}
 
-		public int getTrakcCount(int ID)
+		public int getTrackCount(int ID)
 		{
 			int intCount = 0;
 
