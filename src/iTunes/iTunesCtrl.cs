@@ -55,26 +55,26 @@ namespace iTuxxxListConverter.iTunes
 
 				_IITPlaylistCollection = iTunesApp.LibrarySource.Playlists;
 
-				foreach(IITPlaylist listPlayLists in _IITPlaylistCollection) //プレイリストをセット
+				foreach(IITPlaylist _Playlist in _IITPlaylistCollection) //プレイリストをセット
 				{
 					// A user playlist is skipped only when it is the music list and that list was
 					// not requested. The library is skipped unless asked for. Other kinds always
 					// pass.
-					if (listPlayLists.Kind == ITPlaylistKind.ITPlaylistKindUser) //ユーザープレイリストなら
+					if (_Playlist.Kind == ITPlaylistKind.ITPlaylistKindUser) //ユーザープレイリストなら
 					{
 						//通常リストでミュージックという名前だったら取得しない
-						if (listPlayLists.Name.Equals(MUSICLISTNAME) && !blnMusiclist)
+						if (_Playlist.Name.Equals(MUSICLISTNAME) && !blnMusiclist)
 						{
 							continue;
 						}
 					}
-					else if (listPlayLists.Kind == ITPlaylistKind.ITPlaylistKindLibrary && !blnLibrary)
+					else if (_Playlist.Kind == ITPlaylistKind.ITPlaylistKindLibrary && !blnLibrary)
 					{
 						continue;
 					}
 
-					aryID.Add(listPlayLists.playlistID);
-					aryName.Add(listPlayLists.Name);
+					aryID.Add(_Playlist.playlistID);
+					aryName.Add(_Playlist.Name);
 				}
 			}
 			catch(Exception ex)
@@ -111,11 +111,11 @@ namespace iTuxxxListConverter.iTunes
 				int? _Duration;
 				IITTrackCollection _IITTrackCollection;
 				IITPlaylistCollection _IITPlaylistCollection = iTunesApp.LibrarySource.Playlists;
-				foreach(IITPlaylist listPlayLists in _IITPlaylistCollection) 
+				foreach(IITPlaylist _Playlist in _IITPlaylistCollection) 
 				{
-					if (listPlayLists.playlistID == ID)
+					if (_Playlist.playlistID == ID)
 					{
-						_IITTrackCollection = listPlayLists.Tracks;
+						_IITTrackCollection = _Playlist.Tracks;
 						//trackをセット
 						foreach(IITTrack _Track in _IITTrackCollection)
 						{
@@ -203,11 +203,11 @@ namespace iTuxxxListConverter.iTunes
 				connectiTunes();
 
 				IITPlaylistCollection _IITPlaylistCollection = iTunesApp.LibrarySource.Playlists;
-				foreach(IITPlaylist listPlayLists in _IITPlaylistCollection) 
+				foreach(IITPlaylist _Playlist in _IITPlaylistCollection) 
 				{
-					if (listPlayLists.playlistID == ID)
+					if (_Playlist.playlistID == ID)
 					{
-						intCount = listPlayLists.Tracks.Count;
+						intCount = _Playlist.Tracks.Count;
 						break;
 					}
 				}
