@@ -97,7 +97,7 @@ namespace iTuxxxListConverter.iTunes
 			return true;
 		}
 
-		public bool getTracks(bool mode, int ID , out string[] strTracks , out string[] strExtinfos)
+		public bool getTracks(bool blnExtinfo, int ID , out string[] strTracks , out string[] strExtinfos)
 		{
 			ArrayList aryTmp = new ArrayList();
 			ArrayList aryExtinfosTmp = new ArrayList();
@@ -134,7 +134,7 @@ namespace iTuxxxListConverter.iTunes
 									strLocation = "";
 								}
 								aryTmp.Add(strLocation);
-								if (mode)
+								if (blnExtinfo)
 								{
 									strName = _FileTrack.Name;
 									if (strName == null)
