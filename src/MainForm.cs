@@ -365,7 +365,7 @@ namespace iTuxxxListConverter
 				// arrays must have the same length when extinfos are present.
 				if (strExtinfos != null && strExtinfos.Length > 0)
 				{
-					_PlayList.setExtinfo(i, (string)strExtinfos[i]);
+					_PlayList.setExtinfo(i, strExtinfos[i]);
 				}
 				progressBar.Value = i;
 			}
@@ -481,7 +481,7 @@ namespace iTuxxxListConverter
 				{
 					// This runs even after sw.Close(); disposing an already closed writer is
 					// harmless.
-					if (sw != null) ((IDisposable)sw).Dispose();
+					if (sw != null) sw.Dispose();
 				}
 				// Reached only when writing completed. Any exception from opening or writing is
 				// shown to the user and reported as false.

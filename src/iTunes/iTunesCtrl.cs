@@ -125,7 +125,7 @@ namespace iTuxxxListConverter.iTunes
 							{
 								IITFileOrCDTrack _FileTrack = (IITFileOrCDTrack)_Track;
 
-								strLocation = ((string)(_FileTrack.Location));
+								strLocation = _FileTrack.Location;
 
 								// A missing location is stored as an empty entry rather than
 								// dropped, so it remains paired with its extinfo.
