@@ -108,7 +108,6 @@ namespace iTuxxxListConverter.iTunes
 				connectiTunes();
 
 				string strName, strAlbum, strDuration, strLocation;
-				int? _Duration;
 				IITTrackCollection _IITTrackCollection;
 				IITPlaylistCollection _IITPlaylistCollection = iTunesApp.LibrarySource.Playlists;
 				foreach(IITPlaylist _Playlist in _IITPlaylistCollection) 
@@ -146,12 +145,7 @@ namespace iTuxxxListConverter.iTunes
 									{
 										strAlbum = "";
 									}
-									_Duration = _FileTrack.Duration; //総再生時間(秒)
-									if (!_Duration.HasValue)
-									{
-										_Duration = 0;
-									}
-									strDuration = _Duration.ToString();
+									strDuration = _FileTrack.Duration.ToString(); //総再生時間(秒)
 
 									sb.Length = 0;
 									sb.Append("#EXTINF:");
