@@ -319,19 +319,19 @@ namespace iTuxxxListConverter
 		/// </summary>
 		private void btnSansyo_Click(object sender, System.EventArgs e)
 		{
-			string strStatus;
+			string strDirectory;
 			string strPath = "";
-			strStatus = textDirectory.Text;
+			strDirectory = textDirectory.Text;
 			// When the typed folder is missing, the dialog starts at its parent instead; an empty
 			// entry is passed through unchanged, since the parent of an empty path cannot be
 			// taken.
-			if (!Directory.Exists(strStatus) && !strStatus.Equals("")) //フォルダがない場合は親フォルダを使用する
+			if (!Directory.Exists(strDirectory) && !strDirectory.Equals("")) //フォルダがない場合は親フォルダを使用する
 			{
-				strPath = Path.GetDirectoryName(strStatus);
+				strPath = Path.GetDirectoryName(strDirectory);
 			}
 			else
 			{
-				strPath = strStatus;
+				strPath = strDirectory;
 			}
 			folderBrowserDialog1.SelectedPath = strPath;
 			DialogResult result = folderBrowserDialog1.ShowDialog();
